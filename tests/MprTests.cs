@@ -1,0 +1,30 @@
+using System;
+using MProtocol;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+
+namespace MProtocol.Tests
+{
+    public class MprTests
+    {
+        [Fact]
+        public void BitAndDateHelpers()
+        {
+            Assert.Equal(0x0Cu, Mpu.AND(0x0Cu, 0x3Cu));
+            Assert.Equal(0x3Du, Mpu.OR(0x0Cu, 0x31u));
+            Assert.Equal(0x30u, Mpu.XOR(0x0Cu, 0x3Cu));
+            Assert.Equal(0x80000000u, Mpu.SHL(1u, 31));
+            Assert.Equal(0x1u, Mpu.SHR(0x80000000u, 31));
+            Assert.Equal(0x11u, Mpu.SetBit(0x01u, 4));
+            Assert.Equal(0x01u, Mpu.DelBit(0x11u, 4));
+            Assert.Equal(1u, Mpu.GetBit(0x10u, 4));
+            Assert.True(Mpu.TstBit(0x10u, 4));
+            Assert.False(Mpu.TstBit(0x10u, 3));
+            Assert.Equal((UInt16)0xC000, Mpu.Mask(14, 4));
+            DateTime dNow = DateTime.Now;
+            Assert.Equal(Mpu.EncodeDate((UInt32)dNow.Day, (UInt32)dNow.Month, (UInt32)dNow.Year), Mpu.SystemDate());
+        }
+    }
+}
