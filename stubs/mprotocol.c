@@ -29,3 +29,62 @@ uint32_t MpuSystemDate(void)
     struct tm *p = localtime(&t);
     return MpuEncodeDate(p->tm_mday, p->tm_mon + 1, p->tm_year + 1900);
 }
+
+
+#define MP_NODEV 0x80000001u
+#define MP_RANGE 0x80000002u
+#define MP_ABORT 0x80000003u
+#define NDEV 2
+#define NBLK 80
+#define BLKSIZ 10
+
+static const uint32_t aSnr[NDEV] = { 4711, 4712 };
+static const uint32_t aId101[NDEV] = { 0x1010, 0x1011 };
+static struct
+{
+    bool bOpen;
+    uint16_t wUse;
+    uint8_t aCar[NBLK * BLKSIZ];
+} aRdr[NDEV];
+
+
+uint32_t MnpAbout(void) { return 0x0100; }
+uint32_t MpcUsbDev(void) { return NDEV; }
+uint32_t MpcHidDev(void) { return 0; }
+uint32_t MpcUsbSnr(uint32_t nDev) { return nDev < NDEV ? aSnr[nDev] : 0; }
+uint32_t MnpGetID101(uint32_t nDev) { return nDev < NDEV ? aId101[nDev] : 0; }
+
+
+uint32_t MnpInit(const char *sNam)
+{
+    printf("mprotocol: init %s\n", sNam ? sNam : "(no name)");
+    fflush(stdout);
+    return 0;
+}
+
+
+uint32_t MnpExit(void)
+{
+    for (int i = 0; i < NDEV; i++)
+        aRdr[i].bOpen = false;
+    return 0;
+}
+
+
+uint32_t MnpGetIndx(const char *sStr)
+{
+    char *e;
+    unsigned long n = sStr && *sStr ? strtoul(sStr, &e, 10) : 0;
+    for (uint32_t i = 0; i < NDEV; i++)
+        if (n == aSnr[i] && *e == 0)
+            return i;
+    return UINT32_MAX;
+}
+
+
+uint32_t MpcComChk(uint32_t nCom)
+{
+    char sDev[32];
+    snprintf(sDev, sizeof sDev, "/dev/ttyS%u", nCom - 1);
+    return nCom != 0 && access(sDev, F_OK) == 0 ? nCom : 0;
+}

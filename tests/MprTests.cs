@@ -26,5 +26,25 @@ namespace MProtocol.Tests
             DateTime dNow = DateTime.Now;
             Assert.Equal(Mpu.EncodeDate((UInt32)dNow.Day, (UInt32)dNow.Month, (UInt32)dNow.Year), Mpu.SystemDate());
         }
+
+
+        [Fact]
+        public void StartAndFindReaders()
+        {
+            Assert.Equal(0u, Mpr.Init("tests"));
+            Assert.Equal(0u, Mpr.Init());
+            Assert.Equal(0x0100u, Mpr.About());
+            Assert.Equal(2u, Mpr.UsbDev());
+            Assert.Equal(0u, Mpr.HidDev());
+            Assert.NotEqual(Mpr.UsbSnr(0), Mpr.UsbSnr(1));
+            Assert.NotEqual(Mpr.GetID101(0), Mpr.GetID101(1));
+            Assert.Equal(0u, Mpr.UsbSnr(2));
+            Assert.Equal(0u, Mpr.GetID101(2));
+            Assert.Equal(1u, Mpr.GetIndx(Mpr.UsbSnr(1).ToString()));
+            Assert.Equal(UInt32.MaxValue, Mpr.GetIndx(""));
+            Assert.False(Mpr.ComChk(0));
+            Assert.Equal(System.IO.File.Exists("/dev/ttyS0"), Mpr.ComChk(1));
+            Assert.Equal(0u, Mpr.Exit());
+        }
     }
 }
