@@ -387,6 +387,14 @@ namespace MProtocol
         //     method
         //     --------
 
+        public UInt32 Open(UInt32 nDev)
+        {
+            UInt32 r;
+            r = Module1.MnpOpen(nDev, out nHnd);
+            return r;
+        }
+
+
         public UInt32 Close()
         {
             UInt32 r;

@@ -88,3 +88,52 @@ uint32_t MpcComChk(uint32_t nCom)
     snprintf(sDev, sizeof sDev, "/dev/ttyS%u", nCom - 1);
     return nCom != 0 && access(sDev, F_OK) == 0 ? nCom : 0;
 }
+
+
+static bool Opened(uint32_t nHnd) { return nHnd < NDEV && aRdr[nHnd].bOpen; }
+uint32_t MnpFlush(uint32_t nHnd) { return Opened(nHnd) ? 0 : MP_NODEV; }
+uint32_t MnpWaitAck(uint32_t nHnd, uint32_t nSec) { return Opened(nHnd) ? 0 : MP_NODEV; }
+
+
+uint32_t MnpOpen(uint32_t nDev, uint32_t *nHnd)
+{
+    if (nDev >= NDEV)
+    {
+        *nHnd = UINT32_MAX;
+        return MP_NODEV;
+    }
+    aRdr[nDev].bOpen = true;
+    *nHnd = nDev;
+    return 0;
+}
+
+
+uint32_t MnpClose(uint32_t nHnd)
+{
+    if (!Opened(nHnd))
+        return MP_NODEV;
+    aRdr[nHnd].bOpen = false;
+    return 0;
+}
+
+
+uint32_t MnpReaderState(uint32_t nHnd, uint8_t cLed)
+{
+    if (!Opened(nHnd))
+        return MP_NODEV;
+    printf("reader %u: leds 0x%02X\n", aSnr[nHnd], cLed);
+    fflush(stdout);
+    return cLed;
+}
+
+
+uint32_t MnpDisplay(uint32_t nHnd, uint8_t cAtr, int32_t nLin, const char *sTxt)
+{
+    if (!Opened(nHnd))
+        return MP_NODEV;
+    if (nLin < 0 || nLin > 3)
+        return MP_RANGE;
+    printf("reader %u: line %d (attr 0x%02X): %s\n", aSnr[nHnd], nLin, cAtr, sTxt);
+    fflush(stdout);
+    return 0;
+}

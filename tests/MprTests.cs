@@ -46,5 +46,21 @@ namespace MProtocol.Tests
             Assert.Equal(System.IO.File.Exists("/dev/ttyS0"), Mpr.ComChk(1));
             Assert.Equal(0u, Mpr.Exit());
         }
+
+
+        [Fact]
+        public void ReaderSession()
+        {
+            Mpr pRdr = new Mpr();
+            Assert.Equal(0x80000001u, pRdr.Display(0, 1, "before open"));
+            Assert.Equal(0u, pRdr.Open(0));
+            Assert.Equal(0u, pRdr.Display(0x01, 1, "Grüße"));
+            Assert.Equal(0x80000002u, pRdr.Display(0, 9, "line 9"));
+            Assert.Equal(0xFFu, pRdr.ReaderState(0x1FF));
+            Assert.Equal(0u, pRdr.Flush());
+            Assert.Equal(0u, pRdr.Close());
+            Assert.Equal(0x80000001u, pRdr.Close());
+            Assert.Equal(0x80000001u, pRdr.Open(5));
+        }
     }
 }
