@@ -137,3 +137,83 @@ uint32_t MnpDisplay(uint32_t nHnd, uint8_t cAtr, int32_t nLin, const char *sTxt)
     fflush(stdout);
     return 0;
 }
+
+
+uint32_t MnsSetFileSize(uint32_t nHnd, uint16_t wUse)
+{
+    if (!Opened(nHnd))
+        return MP_NODEV;
+    if (wUse > NBLK * BLKSIZ)
+        return MP_RANGE;
+    aRdr[nHnd].wUse = wUse;
+    return 0;
+}
+
+
+uint32_t MnsSetBlockAttr(uint32_t nHnd, uint32_t nNum, uint8_t cTyp, uint8_t cAtr)
+{
+    if (!Opened(nHnd))
+        return MP_NODEV;
+    if (nNum >= NBLK)
+        return MP_RANGE;
+    aRdr[nHnd].aCar[nNum * BLKSIZ] = cTyp;
+    aRdr[nHnd].aCar[nNum * BLKSIZ + 1] = cAtr;
+    return 0;
+}
+
+
+uint32_t MnsWriteField(uint32_t nHnd, uint32_t nTyp, uint32_t nNum, uint32_t nOfs, uint32_t nSiz, uint32_t nVal)
+{
+    if (!Opened(nHnd))
+        return MP_NODEV;
+    if (nNum >= NBLK || nSiz < 1 || nSiz > 32 || nOfs + nSiz > 64 || aRdr[nHnd].aCar[nNum * BLKSIZ] != nTyp)
+        return MP_RANGE;
+    uint8_t *aDat = aRdr[nHnd].aCar + nNum * BLKSIZ + 2;
+    for (uint32_t i = 0, b = nOfs; i < nSiz; i++, b++)
+        aDat[b / 8] = MpuGetBit(nVal, i) ? MpuSetBit(aDat[b / 8], b % 8) : MpuDelBit(aDat[b / 8], b % 8);
+    return 0;
+}
+
+
+typedef bool (*cbProg)(int32_t nPos, int32_t nMax, int32_t nObj);
+
+/* Copies nSiz bytes between pImg and the carrier, 10 bytes a step, asking pProg after each. */
+static uint32_t Transfer(uint32_t nHnd, uint8_t *pImg, int32_t nSiz, cbProg pProg, bool bRead)
+{
+    for (int32_t nPos = 0; nPos < nSiz; nPos += BLKSIZ)
+    {
+        int32_t n = nSiz - nPos < BLKSIZ ? nSiz - nPos : BLKSIZ;
+        uint8_t *pCar = aRdr[nHnd].aCar + nPos;
+        memcpy(bRead ? pImg + nPos : pCar, bRead ? pCar : pImg + nPos, n);
+        if (pProg && !pProg(nPos + n, nSiz, nPos / BLKSIZ))
+            return MP_ABORT;
+    }
+    return 0;
+}
+
+
+uint32_t MnsReadFile(uint32_t nHnd, uint8_t *pImg, uint32_t nMax, uint32_t *nSiz, cbProg pProg)
+{
+    *nSiz = 0;
+    if (!Opened(nHnd))
+        return MP_NODEV;
+    if (nMax < aRdr[nHnd].wUse)
+        return MP_RANGE;
+    uint32_t r = Transfer(nHnd, pImg, aRdr[nHnd].wUse, pProg, true);
+    if (r == 0)
+        *nSiz = aRdr[nHnd].wUse;
+    return r;
+}
+
+
+uint32_t MnsWriteFile(uint32_t nHnd, uint8_t *pImg, int32_t nSiz, cbProg pProg)
+{
+    if (!Opened(nHnd))
+        return MP_NODEV;
+    if (nSiz < 0 || nSiz > NBLK * BLKSIZ)
+        return MP_RANGE;
+    uint32_t r = Transfer(nHnd, pImg, nSiz, pProg, false);
+    if (r == 0)
+        aRdr[nHnd].wUse = nSiz;
+    return r;
+}

@@ -62,5 +62,34 @@ namespace MProtocol.Tests
             Assert.Equal(0x80000001u, pRdr.Close());
             Assert.Equal(0x80000001u, pRdr.Open(5));
         }
+
+
+        [Fact]
+        public void FileOnCarrier()
+        {
+            Mpr pRdr = new Mpr();
+            Assert.Equal(0u, pRdr.Open(1));
+            Byte[] aImg = new Byte[25];
+            for (Int32 i = 0; i < aImg.Length; i++)
+                aImg[i] = (Byte)(0x40 + i);
+            Assert.Equal(0u, pRdr.WriteFile(aImg, aImg.Length));
+            Assert.Equal(0u, pRdr.SetBlockAttr(1, 0x21, 0x05));
+            Assert.Equal(0u, pRdr.WriteField(0x21, 1, 4, 8, 0xAB));
+            Assert.Equal(0x80000002u, pRdr.WriteField(0x22, 1, 4, 8, 0xAB));
+
+            Int32 nCnt = 0;
+            Byte[] aOut;
+            Assert.Equal(0u, pRdr.ReadFile(out aOut, (nPos, nMax, nObj) => { nCnt++; return true; }));
+            Assert.Equal(3, nCnt);
+            Assert.Equal(new Byte[] { 0x21, 0x05, 0xBC, 0x4A, 0x4E, 0x4F, 0x50, 0x51, 0x52, 0x53 }, aOut[10..20]);
+            Assert.Equal(0x80000003u, pRdr.ReadFile(out aOut, (nPos, nMax, nObj) => false));
+
+            UInt32 nSiz;
+            Assert.Equal(0u, pRdr.SetFileSize(10));
+            Assert.Equal(0u, pRdr.ReadFile(new Byte[800], out nSiz));
+            Assert.Equal(10u, nSiz);
+            Assert.Equal(0x80000002u, pRdr.SetFileSize(801));
+            Assert.Equal(0u, pRdr.Close());
+        }
     }
 }
