@@ -298,8 +298,7 @@ namespace MProtocol
             IntPtr pU = Marshal.StringToHGlobalAnsi(sTxt);
             pTxt = (SByte*)pU.ToPointer();
             r = Module1.MnpDisplay(nHnd, cAtr, nLin, pTxt);
-            IntPtr fr = new IntPtr(pTxt);
-            Marshal.FreeHGlobal(fr);
+            Marshal.FreeHGlobal(pU);
 
             return r;
         }
@@ -338,8 +337,7 @@ namespace MProtocol
             IntPtr pU = Marshal.StringToHGlobalAnsi(sNam);
             pNam = (SByte*)pU.ToPointer();
             r = Module1.MnpInit(pNam);
-            IntPtr fr = new IntPtr(pNam);
-            Marshal.FreeHGlobal(fr);
+            Marshal.FreeHGlobal(pU);
 
             return r;
         }
@@ -378,8 +376,7 @@ namespace MProtocol
             IntPtr pU = Marshal.StringToHGlobalAnsi(sStr);
             pStr = (SByte*)pU.ToPointer();
             r = Module1.MnpGetIndx(pStr);
-            IntPtr fr = new IntPtr(pStr);
-            Marshal.FreeHGlobal(fr);
+            Marshal.FreeHGlobal(pU);
 
             return r;
         }
