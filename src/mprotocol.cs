@@ -220,27 +220,24 @@ namespace MProtocol
         /// </summary>
         public UInt32 ReadFile(Byte[] aImg, out UInt32 nSiz)
         {
-            cbProg pProg = null;
-            pProg = DefProg;
-            UInt32 r = ReadFile(aImg, out nSiz, pProg);
+            UInt32 r;
+            r = ReadFile(aImg, out nSiz, DefProg);
             return r;
         }
 
 
         public UInt32 ReadFile(out Byte[] aImg)
         {
-            cbProg pProg = null;
-            pProg = DefProg;
-            UInt32 r = ReadFile(out aImg, pProg);
+            UInt32 r;
+            r = ReadFile(out aImg, DefProg);
             return r;
         }
 
 
         public UInt32 WriteFile(Byte[] aImg, Int32 nSiz)
         {            
-            cbProg pProg = null;
-            pProg = DefProg;
-            UInt32 r = WriteFile(aImg, nSiz, pProg);
+            UInt32 r;
+            r = WriteFile(aImg, nSiz, DefProg);
             return r;
         }
 
@@ -249,11 +246,9 @@ namespace MProtocol
         /// Always returns true, so a transfer driven by this callback is never cancelled from here.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        private Boolean DefProg(Int32 a, Int32 b, Int32 d)
+        private Boolean DefProg(Int32 nPos, Int32 nMax, Int32 nObj)
         {
-            Boolean r = true;
-            
-            return r;
+            return true;
         }
 
         internal UInt32 WaitAck(UInt32 nSec)
