@@ -406,7 +406,7 @@ namespace MProtocol
             Boolean r;
             UInt32 n = Module1.MpcComChk(nCom);
             // Any nonzero value from MpcComChk counts as true.
-            r = (n == 0) ? false : true;
+            r = n != 0;
             return r;
         }
 
