@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 
@@ -126,8 +125,7 @@ namespace MProtocol
         /// <summary>
         /// Shared by all instances as a static field.
         /// </summary>
-        private static System.Runtime.InteropServices.GCHandle
-            m_gcIni = new System.Runtime.InteropServices.GCHandle();
+        private static GCHandle m_gcIni = new GCHandle();
 
         [StructLayout(LayoutKind.Sequential)]
         public partial class Blk
